@@ -1,0 +1,10 @@
+public abstract class CommandProcessor 
+{
+
+    protected CommandProcessor() { }
+
+    public virtual void ProcessCommand(Command command) {}
+
+    public virtual void Simulate (long delta) {}
+
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class HasEnergy : DecisionNode
+{
+	private int energy;
+
+	public HasEnergy(int energy)
+	{
+		this.energy = energy;
+	}
+
+	public override bool IsPositive(AIEnvironment environment)
+	{
+		bool hasEnergy = environment.aiMatchProcessor.energy.ToInt() >= energy;
+			
+		return hasEnergy;
+	}
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+using UnityEngine.Analytics;
+
+public class ReadOnly : PropertyAttribute
+{ }

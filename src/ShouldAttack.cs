@@ -1,0 +1,11 @@
+public class ShouldAttack : DecisionNode
+{
+	public ShouldAttack()
+	{
+	}
+
+	public override bool IsPositive(AIEnvironment environment)
+	{
+		return false;
+	}
+}
