@@ -255,7 +255,7 @@ public class AttackModule : MonoBehaviour
     protected virtual Damage CreateDamage()
     {
         Damage damage;
-        Damage.Type damageType = owner is Unit ? Damage.Type.Normal : Damage.Type.Building;
+        Damage.Type damageType = owner is Unit ? Damage.Type.Unit : Damage.Type.Building;
         long finalDelay = GetFinalDelay(target);
         if (type == Type.Target) {
             damage = new Damage(this.damage, damageType, target, owner.team, owner, delay: finalDelay);
@@ -277,7 +277,7 @@ public class AttackModule : MonoBehaviour
         case TargetType.AirGround:
             return true;
         case TargetType.Ground:
-            return obj.type == MapObject.Type.Unit
+            return obj.type == MapObject.Type.Ground
             || obj.type == MapObject.Type.Building;
         case TargetType.Building:
             return obj.type == MapObject.Type.Building;

@@ -72,7 +72,7 @@ public class Building : MapObject
         // decay
         if (decayHealthPerSecond > 0) {
             // damage self
-            Damage d = new Damage(FixedMath.Mul(decayHealthPerSecond, delta), Damage.Type.Self, this, -1);
+            Damage d = new Damage(FixedMath.Mul(decayHealthPerSecond, delta), Damage.Type.Self, this, -1, this);
             simulator.CreateDamage(d);
         }
     }

@@ -60,6 +60,10 @@ public class SimInputTranslator : MonoBehaviour
     // pre-pad inputs to a certain amount of SimStep difference
     private void PadEmptyInputs(uint from, uint to)
     {
+        for (uint step = from; step <= to; step++)
+        {
+            inputManager.collection.CreateStep(step);
+        }
     }
 
     // called internally 

@@ -281,7 +281,7 @@ public class Slots3Reels : MonoBehaviour
 
     void SetupRarityValues()
     {
-        rarityValues.Clear();
+        this.rarityValues.Clear();
 
         string config = System.Text.RegularExpressions.Regex.Unescape(GameContext.Instance.Config.GetCustom("slots_3reel_card_cash"));
         JSONObject rarityValuesJSONObject = new JSONObject(config);

@@ -46,7 +46,7 @@ public class UDPServerPinger {
 		started = true;
 
 		state = new UdpState();
-		udpClient = new UdpClient();
+		udpClient = new UdpClient(0);
 		udpClient.BeginReceive(new AsyncCallback(ReceiveUdpData), state);
 
 		Config config = GameContext.Instance.Config;

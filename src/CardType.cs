@@ -1,0 +1,4 @@
+public enum CardType
+{
+    Unit, Building, Spell
+}

@@ -1,0 +1,5 @@
+public enum HapticFeedbackMode
+{
+    STRONG_BUMP,
+    THREE_WEAK_BUMPS
+}

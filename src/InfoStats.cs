@@ -1,0 +1,5 @@
+// The player's statistics counters.
+public class InfoStats
+{
+    public int num3SlotSpins;
+}

@@ -1,0 +1,7 @@
+public enum MatchResult
+{
+    NONE,
+    WIN,
+    LOSE,
+    DRAW
+}

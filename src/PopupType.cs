@@ -1,0 +1,8 @@
+public enum PopupType
+{
+    Leaderboards,
+    Profile,
+    UnitLevelUpWindow,
+    SquadLeaderboard,
+    GoonLeaderboard
+}

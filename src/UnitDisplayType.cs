@@ -1,0 +1,4 @@
+public enum UnitDisplayType
+{
+    Melee, Ranged, Area, Tank, Swarm, Air, Spell, Building
+}

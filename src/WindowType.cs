@@ -1,0 +1,7 @@
+public enum WindowType
+{
+    Menu,
+    Crew,
+    Squad,
+    Slots
+}
