@@ -3,7 +3,6 @@ namespace UnityEngine.Purchasing
 {
     public class ProductDefinition
     {
-        public string id { get; set; }
         public string storeSpecificId { get; set; }
     }
 

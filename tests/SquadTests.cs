@@ -162,7 +162,7 @@ public class SquadTests
         AndroidJavaObject.calls.Clear();
         Product product = new Product
         {
-            definition = new ProductDefinition { id = "chips", storeSpecificId = "store.chips.10" },
+            definition = new ProductDefinition { storeSpecificId = "store.chips.10" },
             metadata = new ProductMetadata { isoCurrencyCode = "EUR", localizedPrice = 4.99m }
         };
         new GameObject("Tracker").AddComponent<LanleRoAppsFlyer>().TrackInapp(product);
