@@ -127,7 +127,7 @@ public class Grid
                 {
                     int yMove = y + gridSize;
                     int xMove = x;
-                    for (int xIter = 0; xMove - 1 > x - gridSize && xMove + 1 < x + gridSize; xIter++)
+                    for (int xIter = 0; xIter <= gridSize; xIter++)
                     {
                         xMove = x + xIter;
                         int resultIndex = GetGridIndex(xMove, yMove);
@@ -148,7 +148,7 @@ public class Grid
                 {
                     int xMove = x;
                     int yMove = y - gridSize;
-                    for (int xIter = 0; xMove - 1 > x - gridSize && xMove + 1 < x + gridSize; xIter++)
+                    for (int xIter = 0; xIter <= gridSize; xIter++)
                     {
                         xMove = x + xIter;
                         int resultIndex = GetGridIndex(xMove, yMove);
@@ -170,7 +170,7 @@ public class Grid
                 {
                     int xMove = x - gridSize;
                     int yMove = y;
-                    for (int yIter = 0; yMove - 1 > y - gridSize && yMove + 1 < y + gridSize; yIter++)
+                    for (int yIter = 0; yIter <= gridSize; yIter++)
                     {
                         yMove = y + yIter;
                         int resultIndex = GetGridIndex(xMove, yMove);
@@ -192,7 +192,7 @@ public class Grid
                 {
                     int xMove = x + gridSize;
                     int yMove = y;
-                    for (int yIter = 0; yMove - 1 > y - gridSize && yMove + 1 < y + gridSize; yIter++)
+                    for (int yIter = 0; yIter <= gridSize; yIter++)
                     {
                         yMove = y + yIter;
                         int resultIndex = GetGridIndex(xMove, yMove);

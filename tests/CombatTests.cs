@@ -206,18 +206,23 @@ public class CombatTests
         Vector2d free = new Vector2d(2.3, -4.2);
         Assert.Equal(free, map.FindClosestPlacablePosition(free, blade, 0, false));
         // on the enemy half or the river it comes back to its own side
-        Vector2d fromEnemy = map.FindClosestPlacablePosition(new Vector2d(0, 3), blade, 0, false);
+        Vector2d fromEnemy = map.FindClosestPlacablePosition(new Vector2d(0, 3.0), blade, 0, false);
         Assert.Equal(new Vector2d(0, -1.5), fromEnemy);
-        Assert.Equal(new Vector2d(0, 1.5), map.FindClosestPlacablePosition(new Vector2d(0, -3), blade, 1, false));
-        Assert.True(map.IsInZone(map.FindClosestPlacablePosition(new Vector2d(-2, 0), blade, 0, false), 0));
+        Assert.Equal(new Vector2d(0, 1.5), map.FindClosestPlacablePosition(new Vector2d(0, -3.0), blade, 1, false));
+        Assert.True(map.IsInZone(map.FindClosestPlacablePosition(new Vector2d(-2.0, 0), blade, 0, false), 0));
+        // one row outside the zone, the nearest cell is the zone's first row
+        Assert.Equal(new Vector2d(3, -1.5), map.FindClosestPlacablePosition(new Vector2d(3.0, -1.0), blade, 0, false));
+        // on the edge of a tower, a free cell of the first ring around it
+        Spawn<CrownBuilding>(sim, "Buildings/Tower", -5.1, -6.5, 0);
+        Assert.Equal(new Vector2d(-3.5, -6.0), map.FindClosestPlacablePosition(new Vector2d(-4.1, -6.5), blade, 0, false));
         // a building dropped on a tower is moved until its footprint clears the tower's
         CrownBuilding tower = Spawn<CrownBuilding>(sim, "Buildings/Tower", 5.1, -6.5, 0);
         Vector2d placed = map.FindClosestPlacablePosition(tower.position, hounds, 0, false);
         Building building = Spawn<Building>(sim, "Cards/Hounds", placed, 0);
         Assert.Equal(placed, building.position);
         Assert.True(map.IsInZone(placed, 0));
-        long gap = System.Math.Max(System.Math.Abs(placed.x - tower.position.x), System.Math.Abs(placed.y - tower.position.y));
-        Assert.InRange(gap.ToFloat(), 2.5f, 4f);
+        // the nearest ring where the footprint clears the tower's: right above it
+        Assert.Equal(new Vector2d(5.0, -3.5), placed);
     }
 
     [Fact]
