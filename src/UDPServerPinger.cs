@@ -123,8 +123,8 @@ public class UDPServerPinger {
 
 		Debug.Log("Starting to ping host index: " + index + ", hostname: " + hosts[index].hostName);
 
-		udpClient.Send(PING_DATA, PING_DATA.Length, hosts[index].endPoint);
 		hosts[index].startTime = DateTime.Now;
+		udpClient.Send(PING_DATA, PING_DATA.Length, hosts[index].endPoint);
 	}
 
 	private void ReceiveUdpData(IAsyncResult result) {

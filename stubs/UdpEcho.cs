@@ -26,6 +26,9 @@ public class UdpEcho : IDisposable
         catch (ObjectDisposedException)
         {
         }
+        catch (SocketException)
+        {
+        }
     }
 
     public void Dispose()
