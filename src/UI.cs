@@ -12,7 +12,7 @@ public class UI : MonoBehaviour
     }
 
     public GodfatherUI godfatherUI;
-    public Slots5Reels slots5Reels;
+    public Slots5Reels slots5Reels { get { return GetComponentInChildren<Slots5Reels>(true); } }   // in the Slots window, made when first shown
     public GameObject searchingForMatchPopup;
 
     public MatchController.GameType CurrentGameType { get; set; }
@@ -27,8 +27,6 @@ public class UI : MonoBehaviour
 
         if (godfatherUI == null)
             godfatherUI = GetComponentInChildren<GodfatherUI>(true);
-        if (slots5Reels == null)
-            slots5Reels = GetComponentInChildren<Slots5Reels>(true);
         if (CrewPanel == null)
             CrewPanel = GetComponentInChildren<CrewController>(true);
         if (searchingForMatchPopup == null)

@@ -1,7 +1,5 @@
 public enum WindowType
 {
     Menu,
-    Crew,
-    Squad,
     Slots
 }

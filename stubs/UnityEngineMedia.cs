@@ -1,6 +1,7 @@
 // Stand-in for what the engine draws and sounds: Camera, Animator, audio, sprites, materials, renderers, particle systems. They keep the state the scripts set and read back.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -67,13 +68,17 @@ namespace UnityEngine
         }
     }
 
-    // No state machine: remembers the state played last on each layer and the parameters set.
+    // No state machine: remembers the state played last on each layer and the parameters set. A view's clips,
+    // "state:seconds:handler ...", give a state's length and the method its end calls on the object's components.
     public class Animator : Behaviour
     {
+        public string clips;
         [NonSerialized]
         readonly Dictionary<int, string> states = new Dictionary<int, string>();
         [NonSerialized]
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        [NonSerialized]
+        readonly Dictionary<int, KeyValuePair<double, string>> ends = new Dictionary<int, KeyValuePair<double, string>>();
 
         public void Play(string stateName)
         {
@@ -82,7 +87,33 @@ namespace UnityEngine
 
         public void Play(string stateName, int layer)
         {
-            states[Math.Max(0, layer)] = stateName;
+            layer = Math.Max(0, layer);
+            states[layer] = stateName;
+            ends.Remove(layer);
+            foreach (string clip in (clips ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] parts = clip.Split(':');
+                if (parts[0] == stateName)
+                {
+                    ends[layer] = new KeyValuePair<double, string>(Time.now + double.Parse(parts[1], CultureInfo.InvariantCulture), parts[2]);
+                }
+            }
+        }
+
+        void Update()
+        {
+            foreach (int layer in new List<int>(ends.Keys))
+            {
+                if (ends[layer].Key <= Time.now + 1e-6)
+                {
+                    string handler = ends[layer].Value;
+                    ends.Remove(layer);
+                    foreach (Behaviour b in gameObject.GetComponents<Behaviour>())
+                    {
+                        Engine.Send(b, handler);
+                    }
+                }
+            }
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

@@ -178,11 +178,14 @@ public class LeaderboardTests
         server.AddPlayer("z", "Zed", 900, 4, 4);
         server.searching.Add("me");
 
-        GameObject windowButton = AddButton<ChangeWindowButton>("MenuButton");
-        windowButton.GetComponent<ChangeWindowButton>().onClickShow = WindowType.Menu;
-        Engine.Tick(0.1f);
-        windowButton.GetComponent<Button>().onClick.Invoke();
-        Assert.True(GameObject.Find("Canvas/Menu").activeSelf);
+        foreach (WindowType type in Enum.GetValues(typeof(WindowType)))
+        {
+            GameObject windowButton = AddButton<ChangeWindowButton>(type + "Button");
+            windowButton.GetComponent<ChangeWindowButton>().onClickShow = type;
+            Engine.Tick(0.1f);
+            windowButton.GetComponent<Button>().onClick.Invoke();
+            Assert.All(Enum.GetNames(typeof(WindowType)), n => Assert.Equal(n == type.ToString(), GameObject.Find("Canvas/" + n) != null));
+        }
 
         Transform canvas = GameObject.Find("Canvas").transform;
         SearchResult result = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/SearchResult"), canvas, false).GetComponent<SearchResult>();
@@ -209,6 +212,9 @@ public class LeaderboardTests
         Assert.Empty(server.searching);
         Assert.True(searching.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Exit"));
         Assert.False(searching.transform.Find("RecordPanel").gameObject.activeSelf);
+        Engine.Tick(0.5f);
+        Assert.False(searching.activeSelf);
+        Assert.NotNull(GameObject.Find("Canvas/Menu"));
 
         SliderLabel slider = new GameObject("Slider").AddComponent<SliderLabel>();
         slider.label = slider.gameObject.AddComponent<Text>();

@@ -236,24 +236,14 @@ public class SlotsTests
     [Fact]
     public void SwitchTriggerSwitchesTheFiveReelMachine()
     {
-        AchievementTests.Fresh();
-        GameObject ui = new GameObject("UI");
-        GameObject machine = new GameObject("Slots5Reels");
-        machine.transform.SetParent(ui.transform, false);
-        GameObject types = new GameObject("Types");
-        types.transform.SetParent(machine.transform, false);
-        new GameObject("Classic").transform.SetParent(types.transform, false);
-        new GameObject("Godfather").transform.SetParent(types.transform, false);
-        Slots5Reels slots = machine.AddComponent<Slots5Reels>();
-        ui.AddComponent<UI>();
-        SlotsSwitchTypeTrigger trigger = new GameObject("Switch").AddComponent<SlotsSwitchTypeTrigger>();
+        LeaderboardTests.NewScene();
+        WindowController.main.Show(WindowType.Slots);
         Engine.Tick(0.1f);
-
-        trigger.SwitchSlotsType();
-        Assert.Equal(1, slots.type);
-        Assert.False(types.transform.GetChild(0).gameObject.activeSelf);
-        Assert.True(types.transform.GetChild(1).gameObject.activeSelf);
-        trigger.SwitchSlotsType();
-        Assert.Equal(0, slots.type);
+        Transform slots = Canvas().Find("Slots");
+        for (int press = 1; press <= 4; press++)
+        {
+            slots.Find("SwitchType").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(new[] { press % 2 == 0, press % 2 == 1 }, slots.Find("Types").Cast<Transform>().Select(t => t.gameObject.activeSelf));
+        }
     }
 }

@@ -45,6 +45,7 @@ public class SquadTests
         new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         GameContext.Instance.ui.godfatherUI = Add<GodfatherUI>("Prefabs/UI/GodfatherUI");
         GodfatherUtil gf = GameContext.Instance.Player.gf;
+        gf.godfatherId = null;
         gf.numUnreadChatMessages = 3;
         GameContext.Instance.ui.godfatherUI.UpdateChatNotifications();
 
@@ -135,24 +136,24 @@ public class SquadTests
     public void ModeUnlockMessageUnlocksTheCurrentMode()
     {
         LeaderboardTests.NewScene();
-        GameObject desk = new GameObject("BottomDesk");
-        GameObject coop = new GameObject("Coop"), dm = new GameObject("DM"), coopLock = new GameObject("Unlock"), dmLock = new GameObject("Unlock");
-        coop.transform.SetParent(desk.transform);
-        dm.transform.SetParent(desk.transform);
-        coopLock.transform.SetParent(coop.transform);
-        dmLock.transform.SetParent(dm.transform);
-        GameContext.Instance.Player.isCoOpUnlocked = false;
+        WindowController.main.Show(WindowType.Menu);
+        Transform desk = GameObject.Find("Canvas/Menu/BottomDesk").transform;
+        Player player = GameContext.Instance.Player;
+        player.isCoOpUnlocked = player.isDeathmatchUnlocked = false;
         GameContext.Instance.ui.CurrentGameType = MatchController.GameType.Coop;
-        GameObject message = new GameObject("ModeUnlockMessage");
-        message.AddComponent<Animator>();
-        message.AddComponent<CongratsMessageController>().OnClose();
+        Transform message = Add<CongratsMessageController>("Prefabs/UI/Popups/ModeUnlockMessage").transform;
+        message.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
 
-        Assert.True(GameContext.Instance.Player.isCoOpUnlocked);
-        Assert.False(coopLock.activeSelf);
-        Assert.True(dmLock.activeSelf);
+        Assert.True(player.isCoOpUnlocked);
+        Assert.False(desk.Find("Coop/Unlock").gameObject.activeSelf);
+        Assert.True(desk.Find("DM/Unlock").gameObject.activeSelf);
         Assert.True(message.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("ModeUnlockMessageClose"));
         Engine.Tick(1.1f);
         Assert.True(message == null);
+        GameContext.Instance.ui.CurrentGameType = MatchController.GameType.Deathmatch;
+        Add<CongratsMessageController>("Prefabs/UI/Popups/ModeUnlockMessage").transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
+        Assert.True(player.isDeathmatchUnlocked);
+        Assert.False(desk.Find("DM/Unlock").gameObject.activeSelf);
     }
 
     [Fact]
