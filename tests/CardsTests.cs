@@ -179,8 +179,7 @@ public class CardsTests
         Assert.Equal("12/2", AchievementTests.Text(blade, "CardCount"));
         Assert.True(blade.Find("SendButton").GetComponent<Button>().interactable);
 
-        events.currentSelectedGameObject = blade.Find("SendButton").gameObject;
-        send.OnSendCards();
+        Press(events, blade.Find("SendButton"));
         Assert.Equal(2, player.cards["TheBlade"].count);
         Assert.Equal("2/2", AchievementTests.Text(blade, "CardCount"));
         BackendServer.Gift gift = BackendServer.main.gifts.Last();
@@ -199,5 +198,22 @@ public class CardsTests
         Engine.Tick(0.1f);
         Assert.Equal("Ready", AchievementTests.Text(t, "InfoPanel/TimerText"));
         Assert.True(blade.Find("SendButton").GetComponent<Button>().interactable);
+
+        // the enlarged copy of a picked card sends the cards of the card it was copied from
+        Transform airStrike = items.Single(i => i != blade);
+        Press(events, airStrike);
+        Transform copy = t.FindDeepChild("SelectedCardContainer").GetChild(0);
+        Press(events, copy.Find("SendButton"));
+        Assert.Equal(2, player.cards["AirStrike"].count);
+        gift = BackendServer.main.gifts.Last();
+        Assert.Equal(new object[] { "AirStrike", 1, "gf1" }, new object[] { gift.cardId, gift.amount, gift.to });
+        Assert.Equal(605, player.cash); // an epic card pays 500
+        Assert.False(copy.Find("SendButton").GetComponent<Button>().interactable);
+    }
+
+    static void Press(EventSystem events, Transform button)
+    {
+        events.currentSelectedGameObject = button.gameObject;
+        button.GetComponent<Button>().onClick.Invoke();
     }
 }
