@@ -78,6 +78,8 @@ public class MatchController : MonoBehaviour
 
         GameObject hand = Instantiate(GSResources.Load("Prefabs/UI/Battle/Hand") as GameObject, GameObject.Find("Canvas").transform, false);
         players[myPlayer].handController = hand.GetComponent<HandController>();
+        GameObject emotes = Instantiate(GSResources.Load("Prefabs/UI/Battle/EmotePanel") as GameObject, GameObject.Find("Canvas").transform, false);
+        emotes.GetComponent<EmoteController>().Setup(NUM_PLAYERS);
 
         crate = Instantiate(GSResources.Load("Prefabs/Crate") as GameObject).GetComponent<Crate>();
         crate.Setup(map);

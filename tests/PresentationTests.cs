@@ -47,6 +47,10 @@ public class PresentationTests
         TickUntil(mc, 1231);
         Assert.Single(OnCanvas("TokenProduction"));
 
+        mc.stepManager.simStep = 1490;
+        TickUntil(mc, 1500);
+        Assert.Equal("30", OnCanvas("TimeLeft30Seconds").Last().Find("30Text").GetComponent<Text>().text);
+
         mc.stepManager.simStep = 1700;
         TickUntil(mc, 1720);
         Assert.Equal(Color.red, text.color); // 28 s left
@@ -61,24 +65,13 @@ public class PresentationTests
         Assert.Single(OnCanvas("SuddenDeath"));
     }
 
-    static EmoteController SetupEmotes() {
-        EmoteController emotes = Child<EmoteController>(GameObject.Find("Canvas"), "EmotePanel");
-        emotes.configs = new[] {
-            new EmoteController.EmoteConfig { emote = EmoteController.Emotes.ThumbsUp, animState = "ThumbsUp",
-                prefab = Resources.Load<GameObject>("Prefabs/UI/Battle/EmoteFace"), clips = new[] { AudioClip.Create("thumbs", 1, 1, 44100, false) } },
-            new EmoteController.EmoteConfig { emote = EmoteController.Emotes.Thanks, textLocalization = "EMOTE_THANKS",
-                prefab = Resources.Load<GameObject>("Prefabs/UI/Battle/EmoteText"), clips = new AudioClip[0] }
-        };
-        emotes.Setup(2);
-        return emotes;
-    }
-
     [Fact]
     public void EmoteGoesThroughTheNextStepAndSpamShowsWaitMessage() {
         MatchController mc = MatchTests.StartMatch();
-        EmoteController emotes = SetupEmotes();
+        EmoteController emotes = Object.FindObjectOfType<EmoteController>(true);
+        Assert.False(emotes.gameObject.activeSelf);
         HandController hand = mc.players[0].GetHandController();
-        emotes.Show();
+        emotes.TogglePanelVisible();
         Assert.Equal(0f, hand.transform.FindDeepChild("Hand").GetComponent<CanvasGroup>().alpha);
 
         emotes.OnEmoteClicked((int)EmoteController.Emotes.Thanks);
@@ -90,8 +83,15 @@ public class PresentationTests
         Assert.Equal("Thanks!", text.Find("Text").GetComponent<Text>().text);
         Assert.True(text.GetComponent<Animator>().GetCurrentAnimatorStateInfo(1).IsName("EmoteTextAppearLeft"));
 
+        // the opponent's emotes show by its side, each replacing its last
+        mc.commandManager.collection.AddCommand(mc.stepManager.SimStep + 1, new EmoteCommand(1, (byte)EmoteController.Emotes.GoodLuck));
+        TickUntil(mc, mc.stepManager.SimStep + 1);
+        text = OnCanvas("EmoteText").Last();
+        Assert.Equal("Good luck!", text.Find("Text").GetComponent<Text>().text);
+        Assert.True(text.GetComponent<Animator>().GetCurrentAnimatorStateInfo(1).IsName("EmoteTextAppearRight"));
         mc.commandManager.collection.AddCommand(mc.stepManager.SimStep + 1, new EmoteCommand(1, (byte)EmoteController.Emotes.ThumbsUp));
         TickUntil(mc, mc.stepManager.SimStep + 1);
+        Assert.Single(OnCanvas("EmoteText"));
         Animator face = OnCanvas("EmoteFace").Single().GetComponent<Animator>();
         Assert.True(face.GetCurrentAnimatorStateInfo(1).IsName("EmoteSmileyAppearRight"));
         Assert.True(face.GetCurrentAnimatorStateInfo(0).IsName("ThumbsUp"));
