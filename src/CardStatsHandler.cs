@@ -145,7 +145,7 @@ public class CardStatsHandler: MonoBehaviour {
         return;
       }
 
-      AddStat(Stats.ChargeAttackDamage, FixedMath.GetString(FixedMath.Mul(module.chargedDamageMultiplier, module.damage), 2));
+      AddStat(Stats.ChargeAttackDamage, FixedMath.GetString(FixedMath.Mul(module.chargedDamageMultiplier, Boost(module.damage)), 2));
 
     }
 

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 
@@ -178,6 +179,9 @@ public static class SafeUtils {
 		if (prices == null || prices.list == null || prices.list.Count == 0) return;
 		foreach (JSONObject price in prices.list) {
 			int city = int.Parse(price.GetField("city").str);
+			if(!ServerIdMap.ContainsKey(price.GetField("type").str)) {
+				continue;
+			}
 			Safe.Type type = ServerIdMap[price.GetField("type").str];
 			int p = int.Parse(price.GetField("price").str);
 
@@ -268,7 +272,7 @@ public static class SafeUtils {
 			
 			SafeContentList contents = new SafeContentList();
 			
-			contents.chance = float.Parse(content["chance"].str);
+			contents.chance = float.Parse(content["chance"].str, CultureInfo.InvariantCulture);
 			
 			string list = content["list"].str;
 			
@@ -281,7 +285,7 @@ public static class SafeUtils {
 
 				sc.amount = int.Parse(cardgroup[0].Trim());			
 				sc.rarity = CardDisplayUtil.GetRarityFromString(cardgroup[1].Trim());
-				sc.chance = cardgroup.Length > 2 ? float.Parse(cardgroup[2].Trim()) : 1;
+				sc.chance = cardgroup.Length > 2 ? float.Parse(cardgroup[2].Trim(), CultureInfo.InvariantCulture) : 1;
 				
 				contents.list.Add(sc);
 			}

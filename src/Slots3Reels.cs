@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -59,7 +60,7 @@ public class Slots3Reels : MonoBehaviour
     {
         SetupSlotItems();
         SetupRarityValues();
-        rewardChipsFactor = float.Parse(GameContext.Instance.Config.GetCustom("slots_3reel_chips_factor"));
+        rewardChipsFactor = float.Parse(GameContext.Instance.Config.GetCustom("slots_3reel_chips_factor"), CultureInfo.InvariantCulture);
 
         slotReels = reels.GetComponentsInChildren<SlotReel>();
         for (int i = 0; i < slotReels.Length; i++) slotReels[i].Init(slotItems[i], false);

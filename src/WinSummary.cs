@@ -25,6 +25,7 @@ public class WinSummary : MonoBehaviour
 		private GameObject winCardItemPrefab;
 		private GameObject safeItemsContainer;
 		private GameObject safeItemsContainerContent;
+		private float safeItemsSpacing;
 		private RewardCurrencyItem winCashItem;
 		private RewardCurrencyItem winChipsItem;
 		private RewardCurrencyItem winGoldenChipsItem;
@@ -56,6 +57,7 @@ public class WinSummary : MonoBehaviour
 				winCardItemPrefab = GSResources.Load<GameObject> ("Prefabs/UI/Slots/CardItem");
 				safeItemsContainer = winPanel.transform.Find ("Safes").gameObject;
 				safeItemsContainerContent = safeItemsContainer.transform.Find ("Container").gameObject;
+				safeItemsSpacing = safeItemsContainerContent.GetComponent<HorizontalLayoutGroup> ().spacing;
 				enabled = false;
 		}
 
@@ -213,6 +215,9 @@ public class WinSummary : MonoBehaviour
 				// The one currency item per type is parked in its single-slot field, so
 				// CreateRewardCurrencyItem can reuse it on the next spin.
 				foreach (KeyValuePair<SlotsRewardProvider.RewardType, RewardCurrencyItem> item in currencyItems) {
+						if (item.Value == null) {
+								continue;
+						}
 						item.Value.amount = 0;
 						item.Value.item.SetActive (false);
 						switch (item.Key) {
@@ -244,7 +249,7 @@ public class WinSummary : MonoBehaviour
 				}
 				safeItems.Clear ();
 				safeItemsContainer.SetActive (false);
-				safeItemsContainerContent.GetComponent<HorizontalLayoutGroup> ().spacing = safeItemsContainerContent.GetComponent<HorizontalLayoutGroup> ().spacing;
+				safeItemsContainerContent.GetComponent<HorizontalLayoutGroup> ().spacing = safeItemsSpacing;
 		}
 
 		/// <summary>
@@ -296,8 +301,10 @@ public class WinSummary : MonoBehaviour
 				item.item.SetActive (false);
 				for (int j = 0; j < item.cardsContainer.transform.childCount; ++j) {
 						GameObject card = item.cardsContainer.transform.GetChild (j).gameObject;
-						card.SetActive (false);
-						winCardItemsPool.Add (card);
+						if (card.activeSelf) {
+								card.SetActive (false);
+								winCardItemsPool.Add (card);
+						}
 				}
 				// Spacing goes back to the prefab's value because CompactCards may have narrowed
 				// it.
@@ -552,12 +559,14 @@ public class WinSummary : MonoBehaviour
 
 				if (cardItems.ContainsKey (SlotsRewardProvider.RewardType.CommonCard)) {
 						RewardCardsItem item = cardItems [SlotsRewardProvider.RewardType.CommonCard];
-						// All icons are returned to the pool and up to three are re-added from
+						// All shown icons are returned to the pool and up to three are re-added from
 						// commonCards. A null slot is left empty.
 						for (int i = 0; i < item.cardsContainer.transform.childCount; ++i) {
 								GameObject card = item.cardsContainer.transform.GetChild (i).gameObject;
-								card.SetActive (false);
-								winCardItemsPool.Add (card);
+								if (card.activeSelf) {
+										card.SetActive (false);
+										winCardItemsPool.Add (card);
+								}
 						}
 						Player player = Singleton<GameContext>.Instance.Player;
 						for (int i = 0; i < commonCards.Length; ++i) {
@@ -583,7 +592,7 @@ public class WinSummary : MonoBehaviour
 				// The overflow is spread over every gap between cards in all containers. Example:
 				// 60 px over 4 gaps lowers each spacing by 15.
 				foreach (KeyValuePair<SlotsRewardProvider.RewardType, RewardCardsItem> item in cardItems) {
-						correction += item.Value.cardsContainer.transform.childCount - 1;
+						correction += item.Value.cardsContainer.transform.Cast<Transform> ().Count (c => c.gameObject.activeSelf) - 1;
 				}
 				foreach (KeyValuePair<SlotsRewardProvider.RewardType, RewardCardsItem> item in cardItems) {
 						HorizontalLayoutGroup hlg = item.Value.cardsContainer.GetComponent<HorizontalLayoutGroup>();
@@ -608,6 +617,9 @@ public class WinSummary : MonoBehaviour
 
 		private void CompactSafes ()
 		{
+				if (safeItems.Count == 0) {
+						return;
+				}
 				// Safes may overlap by their full width. Example: a 40 px overflow over 5 safes (4
 				// gaps) lowers spacing by 10. With a single safe, the division by zero gives
 				// infinity and the spacing drops straight to the minimum.

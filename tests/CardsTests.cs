@@ -133,6 +133,10 @@ public class CardsTests
         Assert.Equal(0, blade.count);
         Assert.Equal(95, player.cash);
         Assert.Equal("Level 2", AchievementTests.Text(crew.transform.GetChild(2), "LevelTxt"));
+        ChargeAttackModule charging = blade.GetPrefab().GetComponent<ChargeAttackModule>();
+        string chargeName = CardDisplayUtil.GetStatName(CardStatsHandler.Stats.ChargeAttackDamage);
+        stat = t.Find("StatsGrid").Cast<Transform>().Last(s => AchievementTests.Text(s, "NameText") == chargeName);
+        Assert.Equal(FixedMath.GetString(FixedMath.Mul(charging.chargedDamageMultiplier, MapObject.BoostByLevel(charging.damage, 2)), 2), AchievementTests.Text(stat, "ValueText"));
         Transform levelUp = PopupController.main.GetFirstPopup(PopupType.UnitLevelUpWindow).transform;
         Assert.True(levelUp.gameObject.activeSelf);
         Assert.Equal("Level 1", AchievementTests.Text(levelUp, "LevelBeforeText"));

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -71,6 +72,8 @@ public class SlotsTests
     [Fact]
     public void SpinStopsOnTheWinningLinePaysRecordsAndCloses()
     {
+        // The config's numbers read the same on a device whose locale writes a decimal comma.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Player player = AchievementTests.Fresh();
         player.ftue.Add(FtueFlow.FtuePart.Godfather);
         Safe bid = new Safe(Safe.Type.Regular, 0, Safe.Status.Locked);
@@ -108,6 +111,7 @@ public class SlotsTests
         Engine.Tick(2.5f);
         Engine.Tick(0.1f);
         Assert.False(slots.transform.parent.gameObject.activeSelf);
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
     }
 
     [Fact]
@@ -231,6 +235,17 @@ public class SlotsTests
         Assert.Equal(objects, panel.childCount);
         Assert.True(cash.gameObject.activeSelf);
         Assert.Equal("10", AchievementTests.Text(cash, "Amount"));
+
+        // The next spins: the safes' spacing is back, an unknown currency clears, no pooled card is handed out twice.
+        summary.AddReward(Cards("ccard", "TheBlade"));
+        summary.AddReward(new LineReward(1, -1, "rsafe", 1, 1));
+        Assert.Equal(5f, safes.GetComponent<HorizontalLayoutGroup>().spacing);
+        LineReward other = new LineReward(1, -1, "cash", 1, 1);
+        other.rewardType = SlotsRewardProvider.RewardType.None;
+        summary.AddReward(other);
+        summary.Clear();
+        summary.AddReward(Cards("ccard", "TheBlade", "HoundsPack", "ConnyAndHyde", "AirStrike", "JohnyTheFlame"));
+        Assert.Equal(5, ActiveChildren(container));
     }
 
     [Fact]
