@@ -106,7 +106,7 @@ public class Achievement
 		{
 			skulls = (int)json.GetField("skulls").n;
 			List<JSONObject> list = json["progress"].list;
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < list.Count && i < tiers.Length; i++)
 			{
 				tiers[i].progress.Deserialize(list[i]);
 			}

@@ -149,6 +149,15 @@ public class FakeGoonController {
                 fakeGoons.RemoveAt(goonIndex);
                 Singleton<GameContext>.Instance.ui.godfatherUI.Refresh();
             });
+            // Closing the profile without kicking gives the Kick button back to real profiles.
+            Popup popup = playerProfile.GetComponent<Popup>();
+            System.Action restore = null;
+            restore = delegate() {
+                popup.Close -= restore;
+                kickBtn.onClick.RemoveAllListeners();
+                kickBtn.onClick.SetPersistentListenerState(0, UnityEventCallState.RuntimeOnly);
+            };
+            popup.Close += restore;
         }
     }
 

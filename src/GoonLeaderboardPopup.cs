@@ -212,7 +212,7 @@ public class GoonLeaderboardPopup : SmartContentAdapter
         SquadLeaderboardPopup.PlayerInfo player;
         if (me)
         {
-            if (myStats != null)
+            if (myStats != null && myStats.filter == filter)
             {
                 myStats.Update(name, rank, rep, wins, level, userId, cash, filter, me);
             }

@@ -310,12 +310,16 @@ public class LeaderboardsPopup : SmartContentAdapter
         if (maxWait < 1)
         {
             GameContext.Instance.ui.ShowMessage("Unable to find your location!".T("LOCATION_ERROR"));
+            spinner.SetActive(false);
+            Input.location.Stop();
             yield break;
         }
 
         if (Input.location.status == LocationServiceStatus.Failed)
         {
             GameContext.Instance.ui.ShowMessage("Unable to find your location!".T("LOCATION_ERROR"));
+            spinner.SetActive(false);
+            Input.location.Stop();
             yield break;
         }
 

@@ -140,7 +140,7 @@ public class SquadLeaderboardPopup : SmartContentAdapter
 
         myStats = CreatePlayerInfo(data.GetField("player"), filter, true);
 
-        if (myStats != null)
+        if (myStats != null && filter == Filter.Total)
         {
             GameContext.Instance.Player.wins = myStats.wins;
         }
@@ -259,7 +259,7 @@ public class SquadLeaderboardPopup : SmartContentAdapter
 
         if (me)
         {
-            if (myStats != null)
+            if (myStats != null && myStats.filter == filter)
             {
                 myStats.Update(name, rank, rep, wins, level, userid, cash, filter, me);
             }

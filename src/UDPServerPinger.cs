@@ -18,6 +18,8 @@ public class UDPServerPinger {
 	private List<HostData> hosts;
 	private HostData bestHost;
 	private int index = -1;
+	// index and the hosts' state are changed by Update on the main thread and by ReceiveUdpData on the receive thread.
+	private readonly object sync = new object();
 
 	private class HostData {
 		public string hostName;
@@ -62,9 +64,9 @@ public class UDPServerPinger {
 					hostData.hostName = host.str;
 					try {
 						hostData.endPoint = MatchNetwork.GetIPEndPointFromHostName(hostData.hostName, PORT, false);
+						hosts.Add(hostData);
 					} catch (Exception) {
 					}
-					hosts.Add(hostData);
 				}
 			}
 		}
@@ -75,13 +77,15 @@ public class UDPServerPinger {
 	}
 
 	public void Update(float delta) {
-		if (!inProgress || index < 0) {
-			return;
-		}
+		lock (sync) {
+			if (!inProgress || index < 0) {
+				return;
+			}
 
-		double timeElapsed = (DateTime.Now - hosts[index].startTime).TotalMilliseconds;
-		if (timeElapsed >= TIMEOUT_MILLISECONDS) {
-			FinishPingingCurrentServer(DateTime.Now, true);
+			double timeElapsed = (DateTime.Now - hosts[index].startTime).TotalMilliseconds;
+			if (timeElapsed >= TIMEOUT_MILLISECONDS) {
+				FinishPingingCurrentServer(DateTime.Now, true);
+			}
 		}
 	}
 
@@ -133,8 +137,10 @@ public class UDPServerPinger {
 			IPEndPoint e = new IPEndPoint(IPAddress.Any, PORT);
 			byte[] bytes = udpClient.EndReceive(result, ref e);
 
-			if (e.Equals(hosts[index].endPoint) && bytes.Length == 1 && bytes[0] == 112) {
-				FinishPingingCurrentServer(DateTime.Now, false);
+			lock (sync) {
+				if (index >= 0 && e.Equals(hosts[index].endPoint) && bytes.Length == 1 && bytes[0] == 112) {
+					FinishPingingCurrentServer(DateTime.Now, false);
+				}
 			}
 
 			// Begin receving again.

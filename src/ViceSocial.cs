@@ -100,7 +100,7 @@ public class ViceSocial : Singleton<ViceSocial>
             {
                 if (success == true)
                 {
-                    SetLeaderboardScore(leaderboardId, leaderboard.localUserScore.value + score);
+                    SetLeaderboardScore(leaderboardId, (leaderboard.localUserScore == null ? 0 : leaderboard.localUserScore.value) + score);
                 }
             });
         }
@@ -110,5 +110,6 @@ public class ViceSocial : Singleton<ViceSocial>
     {
         PlayGamesPlatform platform = (PlayGamesPlatform)Social.Active;
         platform.SignOut();
+        isAuthenticated = false;
     }
 }

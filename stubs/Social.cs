@@ -184,9 +184,9 @@ namespace GooglePlayGames
                 bool ok = platform.user.authenticated;
                 if (ok)
                 {
+                    // A player who never posted on this board has no score on it.
                     long value;
-                    scores.TryGetValue(id, out value);
-                    localUserScore = new Score { value = value };
+                    localUserScore = scores.TryGetValue(id, out value) ? new Score { value = value } : null;
                 }
                 if (callback != null) callback(ok);
             }

@@ -120,7 +120,7 @@ public class LeaderboardTests
         server.AddPlayer("b", "Bob", 1800);
         server.squads.Add(new BackendServer.Squad { userid = "a", reputation = 500, cash = 50, wins = { Day(-10) } });
         server.squads.Add(new BackendServer.Squad { userid = "b", reputation = 100, cash = 10, wins = { Day(2), Day(3), Day(15) } });
-        server.squads.Add(new BackendServer.Squad { userid = "me", reputation = 300, cash = 30, wins = { Day(15), Day(16) } });
+        server.squads.Add(new BackendServer.Squad { userid = "me", reputation = 300, cash = 30, wins = { Day(-10), Day(15), Day(16) } });
     }
 
     [Fact]
@@ -140,6 +140,7 @@ public class LeaderboardTests
 
         Click(popup, "Month");
         Assert.Equal("Bob 1 3, Me 2 2, Alice 3 0", Rows(popup));
+        Assert.Equal(3, GameContext.Instance.Player.wins);
         Assert.Equal("Wins", Label(popup, "CategoryTitles/Reputation"));
         Assert.False(popup.FindDeepChild("Content").GetChild(0).FindDeepChild("ReputationIcon").gameObject.activeSelf);
 

@@ -112,6 +112,8 @@ public class SquadTests
         Assert.Equal(0, copy.GetGift());
 
         server.goons.Add(new BackendServer.Goon { userid = "Tony", squad = "me" });
+        goons.ShowFakeProfile("Vito");
+        PopupController.main.Pop();
         goons.ShowFakeProfile("Tony");
         Transform profile = PopupController.main.GetFirstPopup(PopupType.Profile).transform;
         Assert.True(profile.gameObject.activeSelf);
@@ -121,6 +123,7 @@ public class SquadTests
         Assert.False(profile.gameObject.activeSelf);
         Assert.Equal(1, goons.numFakeGoons);
         Assert.False(goons.IsFakeGoon("Tony"));
+        Assert.True(goons.IsFakeGoon("Vito"));
         Assert.Single(server.goons);
     }
 
