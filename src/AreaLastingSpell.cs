@@ -128,7 +128,7 @@ public abstract class AreaLastingSpell : Spell
     public long GetPotentialValueInPosition(int team, Vector2d pos, Simulator simulator = null)
     {
         long totalValue = 0;
-        var allUnits = simulator.GetSimObjects().Values;
+        var allUnits = (simulator ?? this.simulator).GetSimObjects().Values;
 
         foreach (var unit in allUnits)
         {
@@ -137,7 +137,7 @@ public abstract class AreaLastingSpell : Spell
             {
                 if (buff == false && visibleMapObject.DoesTakeDamageFromTeam(team) || buff == true && visibleMapObject.IsOnSameTeam(team))
                 {
-                    var distanceToHit = FixedMath.Mul(radius, radius) + FixedMath.Mul(visibleMapObject.GetRadius(), visibleMapObject.GetRadius());
+                    var distanceToHit = FixedMath.Mul(radius + visibleMapObject.GetRadius(), radius + visibleMapObject.GetRadius());
                     if (pos.SqrDistance(visibleMapObject.position.x, visibleMapObject.position.y) <= distanceToHit)
                     {
                         totalValue += visibleMapObject.GetTokenValue();

@@ -199,7 +199,7 @@ public class Crate : SimObject
         pickupInfo.transform.SetParent(GameObject.Find("InfoCanvas").transform, false);
         pickupInfo.transform.position = base.transform.position;
 
-        float positionY = pickupInfo.transform.position.y;
+        float positionY = pickupInfo.transform.localPosition.y;
 
         float duration = 3.0f;
         

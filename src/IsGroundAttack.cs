@@ -37,7 +37,7 @@ public class IsGroundAttack : DecisionNode
 				groundEnemyCounter++;
 		}
 
-		if(groundEnemyCounter < Mathf.RoundToInt(enemiesInBounds.Count / 2f))
+		if(groundEnemyCounter == 0 || groundEnemyCounter < Mathf.CeilToInt(enemiesInBounds.Count / 2f))
 			return false;
 
 		return true;

@@ -16,7 +16,7 @@ public class IsLeftSideUnderAttack : DecisionNode
 				leftSideCounter++;
 		}
 
-		if(leftSideCounter < Mathf.CeilToInt(environment.enemyUnits.Count / 2f))
+		if(leftSideCounter == 0 || leftSideCounter < Mathf.CeilToInt(environment.enemyUnits.Count / 2f))
 			return false;
 
 		return true;

@@ -35,13 +35,13 @@ public class LastingSpellAnimator : SpellAnimator
     public override void Simulate(long delta)
     {
         base.Simulate(delta);
-        if (lastingAnimState == LastingAnimationState.Appear && simulationLifetime.ToFloat() > skeletonAnimation.skeleton.data.FindAnimation(ANIMATION_APPEAR).Duration)
+        if (lastingAnimState == LastingAnimationState.Appear && (!HasAnimation(ANIMATION_APPEAR) || simulationLifetime.ToFloat() > skeletonAnimation.skeleton.data.FindAnimation(ANIMATION_APPEAR).Duration))
         {
             lastingAnimState = LastingAnimationState.Progress;
             if (HasAnimation(ANIMATION_PROGRESS))
             {
                 skeletonAnimation.state.SetAnimation(0, ANIMATION_PROGRESS, false);
-                var durationTime = fullSpellDuration.ToFloat() - skeletonAnimation.skeleton.data.FindAnimation(ANIMATION_APPEAR).Duration;
+                var durationTime = fullSpellDuration.ToFloat() - (HasAnimation(ANIMATION_APPEAR) ? skeletonAnimation.skeleton.data.FindAnimation(ANIMATION_APPEAR).Duration : 0);
                 var animDuration = skeletonAnimation.skeleton.data.FindAnimation(ANIMATION_PROGRESS).Duration;
                 var timeScale = animDuration / durationTime;
                 skeletonAnimation.timeScale = timeScale;

@@ -36,7 +36,7 @@ public class SimInputTranslator : MonoBehaviour
     public void Reset()
     {
         CurrentStep = stepManager.SimStep;
-        PadEmptyInputs(CurrentStep, Delay + 1);
+        PadEmptyInputs(CurrentStep, CurrentStep + Delay + 1);
     }
 
     // needs to be called in a class' Update()

@@ -107,6 +107,12 @@ public class SpineAnimator : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        if (hitColorResetTween != null)
+            hitColorResetTween.Kill();
+    }
+
     public virtual void OnDie()
     {
 

@@ -113,6 +113,7 @@ public class AITests
         Assert.False(new ShouldDefend().IsPositive(env));
         Assert.False(new HasCrateDropped().IsPositive(env));
         Assert.Null(tree.MakeDecision(env)); // no threat, no crate: ShouldAttack leads nowhere
+        Assert.False(new IsGroundAttack(IsGroundAttack.Location.Everywhere).IsPositive(env));
         Assert.True(new HasEnergy(5).IsPositive(env));
         Assert.False(new HasEnergy(6).IsPositive(env));
         Card unit = Singleton<GameContext>.Instance.Player.cards["TheBlade"];
@@ -138,6 +139,7 @@ public class AITests
         Assert.True(new IsLeftSideUnderAttack().IsPositive(env));
         Assert.True(new ShouldDefend().IsPositive(env));
         Assert.False(new IsGroundAttack(IsGroundAttack.Location.LeftTower).IsPositive(env));
+        Assert.False(new IsGroundAttack(IsGroundAttack.Location.HQ).IsPositive(env));
         Assert.True(new IsGroundAttack(IsGroundAttack.Location.RightBridge).IsPositive(env));
         Assert.IsType<SpawnUnitOnDefense>(tree.MakeDecision(env));
 

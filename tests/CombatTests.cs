@@ -96,6 +96,7 @@ public class CombatTests
 
         // a lasting spell: nothing during its delay, a blow when it starts, a burn while it lasts
         DirtyBombSpell bomb = Spawn<DirtyBombSpell>(sim, "Spells/DirtyBombSpell", 0, -4, 1);
+        Assert.Equal(bomb.GetPotentialValueInPosition(1, bomb.position, sim), bomb.GetPotentialValueInPosition(1, bomb.position));
         Run(sim, 0.9);
         Assert.Equal(700f, Hp(far));
         Run(sim, 0.3);
