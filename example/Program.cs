@@ -1,4 +1,5 @@
 using System;
+using Lockstep;
 using UnityEngine;
 
 // The engine's part: the scene roots the scripts find by name, their components, then frames.
@@ -29,14 +30,14 @@ public static class Program
             Engine.Tick(FRAME);
         }
 
-        float seconds = (mc.stepManager.simStep * mc.stepManager.GetStepTime()) / 65536f;
+        float seconds = (mc.stepManager.simStep * mc.stepManager.GetStepTime()).ToFloat();
         Console.WriteLine("Clock: {0}:{1:00} ({2} steps)", (int)seconds / 60, (int)seconds % 60, mc.stepManager.simStep);
         foreach (GameObject building in mc.defaultBuildings) {
             CrownBuilding crownBuilding = building.GetComponent<CrownBuilding>();
             Console.WriteLine("Team {0} {1,-5} at ({2,5:0.0}, {3,5:0.0}): {4,6:0} / {5:0}",
                 crownBuilding.team, crownBuilding.headquarters ? "HQ" : "Tower",
-                crownBuilding.position.x / 65536f, crownBuilding.position.y / 65536f,
-                crownBuilding.GetHealth() / 65536f, crownBuilding.GetMaxHealth() / 65536f);
+                crownBuilding.position.x.ToFloat(), crownBuilding.position.y.ToFloat(),
+                crownBuilding.GetHealth().ToFloat(), crownBuilding.GetMaxHealth().ToFloat());
         }
         Console.WriteLine("Result: {0}", mc.GetResult());
     }

@@ -294,7 +294,7 @@ public class AttackModule : MonoBehaviour
 
     public bool IsMelee() {
         return (targetType == TargetType.Ground || targetType == TargetType.Building) // cannot attack air
-        && attackRange <= 32768;
+        && attackRange <= FixedMath.Half;
     }
 
     public bool CanMove() {

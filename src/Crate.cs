@@ -19,10 +19,10 @@ public class Crate : SimObject
     private State state;
     
     [FixedNumber]
-    public long pickupRadius = 65536;
+    public long pickupRadius = FixedMath.One;
 
     [FixedNumber]
-    public long spawnInterval = 65536;
+    public long spawnInterval = FixedMath.One;
     [FixedNumber]
     public long spawnTimer;
 

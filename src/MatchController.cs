@@ -144,7 +144,7 @@ public class MatchController : MonoBehaviour
 
     private int GetSecondsElapsed()
     {
-        return (int)((stepManager.simStep * stepManager.GetStepTime()) >> 16);
+        return (int)((stepManager.simStep * stepManager.GetStepTime()) >> FixedMath.SHIFT_AMOUNT);
     }
 
     private List<Card> GetActiveDeck()

@@ -17,7 +17,7 @@ public class PickCrate : AIAction
 
 		// the cheapest unit card that can be paid goes for the crate
 		int handId = -1;
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < MatchProcessor.HAND_SIZE; i++)
 		{
 			Card card = environment.aiMatchProcessor.GetCardFromHand(i);
 			if (card.type == CardType.Unit && card.GetSummonCost() <= energy

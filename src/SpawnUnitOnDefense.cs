@@ -4,7 +4,7 @@ using Lockstep;
 public class SpawnUnitOnDefense : AIAction
 {
 	public const long BRIDGE_X = 334234; // 5.1 units
-	public const long DEFENSE_DISTANCE = 131072; // 2 units in front of a building, towards the river
+	public const long DEFENSE_DISTANCE = FixedMath.One * 2; // 2 units in front of a building, towards the river
 
 	public enum Location
 	{
@@ -32,7 +32,7 @@ public class SpawnUnitOnDefense : AIAction
 
 		// the strongest unit that can be paid and can hit the attackers
 		int handId = -1;
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < MatchProcessor.HAND_SIZE; i++)
 		{
 			Card card = environment.aiMatchProcessor.GetCardFromHand(i);
 			if (card.type != CardType.Unit || card.GetSummonCost() > energy)

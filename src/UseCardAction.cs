@@ -67,7 +67,7 @@ public class UseCardAction : AIAction
 		// Evaluate all cards
 		if (enoughForOptimalUse)
 		{
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < MatchProcessor.HAND_SIZE; i++)
 			{
 				CardEvaluation eval = EvaluateCard (i, environment);
 				float randomInaccuracy = UnityEngine.Random.Range (0f, (1f - environment.aiController.skill) * EXTRA_VALUE_MULTIPLIER);
@@ -128,7 +128,7 @@ public class UseCardAction : AIAction
 		// Detect if defending or attacking
 		bool isDefending = false;
 		foreach (Unit enemy in environment.enemyUnits) {
-			if (environment.hq.position.SqrDistance (enemy.position) <= 154618822656)
+			if (environment.hq.position.SqrDistance (enemy.position) <= AIEnvironment.DANGER_DIST_FROM_HQ * AIEnvironment.DANGER_DIST_FROM_HQ)
 			{
 				isDefending = true;
 				break;
