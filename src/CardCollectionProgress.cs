@@ -47,7 +47,7 @@ public class CardCollectionProgress : IAchievementProgress
 		{
 			return 1f;
 		}
-		return Mathf.Min((float)cards.Count / (float)targetCount, 1f);
+		return Mathf.Min((float)cards.Count / targetCount, 1f);
 	}
 
 	public string GetProgressText()

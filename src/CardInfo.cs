@@ -74,7 +74,7 @@ public class CardInfo : BasicCardInfo {
                     count,
                     level + 1
                 );
-                slider.value = (float)count / (float)upgradeCount;
+                slider.value = (float)count / upgradeCount;
             }
             upgradeAvailable = slider.value >= 1f;
             upgradeAvailable = upgradeAvailable && card.IsMaxLevel();

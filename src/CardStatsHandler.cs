@@ -228,7 +228,7 @@ public class CardStatsHandler: MonoBehaviour {
     }
 
     protected virtual void AddStat(string name, string value, Sprite image = null, string upgradedValue = "", bool additive = true) {
-        GameObject statNode = Instantiate(statPrefab) as GameObject;
+        GameObject statNode = Instantiate(statPrefab);
         statNode.transform.SetParent(stats.transform, false);
         statNode.transform.Find("NameText").GetComponent<Text>().text = name;
         if (upgradedValue != string.Empty && card.IsMaxLevel()) {

@@ -31,7 +31,7 @@ public class CountProgress : IAchievementProgress
 		{
 			return 1f;
 		}
-		return Mathf.Min((float)count / (float)target, 1f);
+		return Mathf.Min((float)count / target, 1f);
 	}
 
 	public string GetProgressText()

@@ -109,7 +109,7 @@ public class CrewInfoPopup : CardStatsHandler
             UpdateStats(-1);
             UpdateButtons();
             PopupController.main.Show(PopupType.UnitLevelUpWindow);
-            (PopupController.main.GetFirstPopup(PopupType.UnitLevelUpWindow)).GetComponent<UnitLevelUpPopup>().SetCard(card, beforeCount, beforeLevel, beforeCountMax);
+            PopupController.main.GetFirstPopup(PopupType.UnitLevelUpWindow).GetComponent<UnitLevelUpPopup>().SetCard(card, beforeCount, beforeLevel, beforeCountMax);
             Singleton<GameContext>.Instance.ui.SetDirty();
             Singleton<GameContext>.Instance.ui.Refresh(UI.RefreshTypes.Default);
         }
@@ -160,18 +160,18 @@ public class CrewInfoPopup : CardStatsHandler
         xpReward.text = CardDisplayUtil.GetXPCount(rarity, nextLevel);
         if (card.GetUpgCount() != 0)
         {
-            xpSlider.value = Mathf.Min((float)card.count / (float)card.GetUpgCount(), 1f);
+            xpSlider.value = Mathf.Min((float)card.count / card.GetUpgCount(), 1f);
         }
         else
         {
             xpSlider.value = 1f;
         }
         bool upgrade = xpSlider.value >= 1f && card.IsMaxLevel();
-        if ((bool)upgradeIcon)
+        if (upgradeIcon)
         {
             upgradeIcon.gameObject.SetActive(upgrade);
             HSVController hsv = GetComponentInChildren<HSVController>();
-            if ((bool)hsv)
+            if (hsv)
             {
                 hsv.CycleHue = upgrade;
             }

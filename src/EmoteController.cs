@@ -89,17 +89,17 @@ public class EmoteController : MonoBehaviour
         hand.transform.FindDeepChild("NextCardPanel").gameObject.SetActive(false);
 
         var yourSkulls = hand.transform.FindDeepChild("YourSkulls");
-        foreach (var rim in yourSkulls)
+        foreach (Transform rim in yourSkulls)
         {
-            if (!((Transform)rim).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("SkullsHUDEmpty"))
+            if (!rim.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("SkullsHUDEmpty"))
             {
                 // These are better off just set to a baseline.
-                ((Transform)rim).localScale = Vector3.one;
-                ((Transform)rim).GetComponent<UnityEngine.UI.Image>().color = Color.white;
+                rim.localScale = Vector3.one;
+                rim.GetComponent<UnityEngine.UI.Image>().color = Color.white;
                 
-                foreach (var emptySkull in (Transform)rim)
+                foreach (Transform emptySkull in rim)
                 {
-                    ((Transform)emptySkull).gameObject.SetActive(false);
+                    emptySkull.gameObject.SetActive(false);
                 }
             }
         }
@@ -167,7 +167,7 @@ public class EmoteController : MonoBehaviour
         var mc = Singleton<GameContext>.Instance.mc;
         bool isFaceEmote = IsFaceEmote(emoteId);
 
-        var emoteObj = (GameObject)Instantiate(config.prefab, transform.parent, false);
+        var emoteObj = Instantiate(config.prefab, transform.parent, false);
         Vector3 worldPosition = Vector3.zero;
         foreach (var buildingPrefab in mc.defaultBuildings)
         {
@@ -258,8 +258,7 @@ public class EmoteController : MonoBehaviour
 
     public Vector2 WorldToCanvas(Vector2 worldPos)
     {
-        Vector2 view = (Vector2)Camera.main.WorldToViewportPoint(worldPos);
-        return view;
+        return Camera.main.WorldToViewportPoint(worldPos);
     }
 
     [Button]

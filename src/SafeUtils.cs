@@ -315,7 +315,7 @@ public static class SafeUtils {
 					foreach (JSONObject list in cont["list"].list) {
 						int n = (int)list[0].n;
 						Rarity r = (Rarity)Enum.Parse(typeof(Rarity), list[1].str);
-						float c = (bool)list[2] && !list[2].IsNull ? list[2].n : 1;
+						float c = list[2] && !list[2].IsNull ? list[2].n : 1;
 
 						contents.list.Add(new SafeContent(n, r, c));
 					}

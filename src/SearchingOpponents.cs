@@ -37,7 +37,7 @@ public class SearchingOpponents : MonoBehaviour {
 
 	public void SetupRecording()
 	{
-		RecordingController recordingController = (RecordingController)UnityEngine.GameObject.FindObjectOfType<RecordingController>();
+		RecordingController recordingController = UnityEngine.GameObject.FindObjectOfType<RecordingController>();
 		bool recordingSupported = recordingController.IsRecordingSupported();
 		// Show recording ui only when supported
 		recordPanel.gameObject.SetActive(recordingSupported);

@@ -35,7 +35,7 @@ public class StreakProgress : IAchievementProgress
         {
             return 1f;
         }
-        return Mathf.Min((float)best / (float)target, 1f);
+        return Mathf.Min((float)best / target, 1f);
     }
 
     public string GetProgressText()

@@ -322,7 +322,7 @@ public class WinSummary : MonoBehaviour
 						item.item.transform.SetAsLastSibling ();
 						item.item.SetActive (true);
 				} else {
-						GameObject go = GameObject.Instantiate (prefab, winPanel.transform, false) as GameObject;
+						GameObject go = GameObject.Instantiate (prefab, winPanel.transform, false);
 						go.SetActive (true);
 						item = new RewardCurrencyItem (0, go);
 				}
@@ -382,7 +382,7 @@ public class WinSummary : MonoBehaviour
 						winSafeItemsPool.RemoveAt (winSafeItemsPool.Count - 1);
 						safeItem.transform.SetAsLastSibling ();
 				} else {
-						safeItem = GameObject.Instantiate (winSafeItemPrefab, safeItemsContainerContent.transform, false) as GameObject;
+						safeItem = GameObject.Instantiate (winSafeItemPrefab, safeItemsContainerContent.transform, false);
 				}
 
 				Transform safeIcon = safeItem.transform.Find ("SafeIcon");
@@ -421,7 +421,7 @@ public class WinSummary : MonoBehaviour
 						item.item.transform.SetAsLastSibling ();
 						winCardsPool.RemoveAt (winCardsPool.Count - 1);
 				} else {
-						GameObject go = GameObject.Instantiate (winCardsPrefab, winPanel.transform, false) as GameObject;
+						GameObject go = GameObject.Instantiate (winCardsPrefab, winPanel.transform, false);
 						item = new RewardCardsItem (0, go);
 				}	
 				item.item.SetActive (true);
@@ -436,7 +436,7 @@ public class WinSummary : MonoBehaviour
 						card.transform.SetParent (container, false);
 						winCardItemsPool.RemoveAt (winCardItemsPool.Count - 1);
 				} else {
-						card = GameObject.Instantiate (winCardItemPrefab, container, false) as GameObject;
+						card = GameObject.Instantiate (winCardItemPrefab, container, false);
 				}	
 				card.SetActive (true);
 				return card;

@@ -539,7 +539,7 @@ namespace UnityEngine
                     done = true;
                     return;
                 }
-                if ((object)waitFor != null)
+                if (waitFor != null)
                 {
                     if (!waitFor.done)
                     {
