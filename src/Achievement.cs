@@ -47,8 +47,7 @@ public class Achievement
 		// through the config key.
 		name = achievementId.T(jSONObject["key"].str);
 		skulls = 0;
-		List<JSONObject> list = config["tiers"].list;
-		LoadTiers(list, config["type"].str);
+		LoadTiers(config["tiers"].list, config["type"].str);
 		isLoaded = true;
 	}
 

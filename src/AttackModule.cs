@@ -318,8 +318,7 @@ public class AttackModule : MonoBehaviour
     /// </summary>
     public long CalculateDynamicDelay(Vector2d position) {
         // time = distance / speed
-        long delay = FixedMath.Div(owner.position.Distance(position), dynamicDelaySpeed);
-        return delay;
+        return FixedMath.Div(owner.position.Distance(position), dynamicDelaySpeed);
     }
 
     public bool IsDeathImminent(MapObject obj) {

@@ -51,8 +51,7 @@ public class CardStatsHandler: MonoBehaviour {
         if (card.type == CardType.Spell) {
             Spell spell = card.GetPrefab().GetComponent<Spell>();
             if (spell is DamageSpell) {
-                DamageSpell dSpell = spell as DamageSpell;
-                AddDamageSpellStats(dSpell);
+                AddDamageSpellStats(spell as DamageSpell);
             }
             else if (spell is ElectrocuteSpell) {
                 AddElectrocuteSpellStats(spell as ElectrocuteSpell);

@@ -113,8 +113,6 @@ public class Grid
         }
         else
         {
-            int bestScore = 0;
-
             // Searches rings of growing distance around the start cell, checking the top row,
             // bottom row, left column and right column in turn, and on each side tries x+i before
             // x-i. The search keeps widening while at least one side of the ring still lies inside
@@ -213,7 +211,7 @@ public class Grid
 
             // When no ring holds a placeable cell, 0 is returned, which is also the index of cell
             // (0,0).
-            return bestScore;
+            return 0;
         }
     }
     public bool IsPlaceable(int x, int y, int halfSizeX, int halfSizeY, NodeFlags hasAnyFlags, NodeFlags hasNoFlags)

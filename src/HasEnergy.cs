@@ -11,8 +11,6 @@ public class HasEnergy : DecisionNode
 
 	public override bool IsPositive(AIEnvironment environment)
 	{
-		bool hasEnergy = environment.aiMatchProcessor.energy.ToInt() >= energy;
-			
-		return hasEnergy;
+		return environment.aiMatchProcessor.energy.ToInt() >= energy;
 	}
 }
