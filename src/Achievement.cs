@@ -41,11 +41,11 @@ public class Achievement
 	public void LoadConfig(JSONObject config)
 	{
 		icon = config["icon"].str;
-		JSONObject jSONObject = config["name"];
-		achievementId = jSONObject["value"].str;
+		JSONObject nameJson = config["name"];
+		achievementId = nameJson["value"].str;
 		// achievementId keeps the raw config value, used for ids. The displayed name is translated
 		// through the config key.
-		name = achievementId.T(jSONObject["key"].str);
+		name = achievementId.T(nameJson["key"].str);
 		skulls = 0;
 		LoadTiers(config["tiers"].list, config["type"].str);
 		isLoaded = true;
@@ -86,15 +86,15 @@ public class Achievement
 		{
 			return null;
 		}
-		JSONObject jSONObject = new JSONObject(JSONObject.Type.OBJECT);
-		jSONObject.AddField("skulls", skulls);
-		JSONObject jSONObject2 = new JSONObject(JSONObject.Type.ARRAY);
+		JSONObject json = new JSONObject(JSONObject.Type.OBJECT);
+		json.AddField("skulls", skulls);
+		JSONObject progressJson = new JSONObject(JSONObject.Type.ARRAY);
 		for (int i = 0; i < tiers.Length; i++)
 		{
-			jSONObject2.Add(tiers[i].progress.Serialize());
+			progressJson.Add(tiers[i].progress.Serialize());
 		}
-		jSONObject.AddField("progress", jSONObject2);
-		return jSONObject;
+		json.AddField("progress", progressJson);
+		return json;
 	}
 
 	public void Deserialize(JSONObject json)
@@ -119,9 +119,9 @@ public class Achievement
 		{
 			tiersList[i].GetField(ref tiers[i].chips, "chips");
 			tiersList[i].GetField(ref tiers[i].experience, "exp");
-			JSONObject field = tiersList[i].GetField("goal");
-			tiers[i].progress = Singleton<AchievementProgressFactory>.Instance.CreateProgressByType(type, field);
-			tiers[i].description = Singleton<AchievementProgressFactory>.Instance.GetDescriptionByType(type, field);
+			JSONObject goal = tiersList[i].GetField("goal");
+			tiers[i].progress = Singleton<AchievementProgressFactory>.Instance.CreateProgressByType(type, goal);
+			tiers[i].description = Singleton<AchievementProgressFactory>.Instance.GetDescriptionByType(type, goal);
 			// Progress can already be complete on creation. Skulls ends as the last completed
 			// index plus one.
 			if (tiers[i].progress.IsCompleted())
@@ -133,36 +133,36 @@ public class Achievement
 
 	private void ShowAchievementPopup()
 	{
-		GameObject original = GSResources.Load<GameObject>("Prefabs/UI/Popups/AchievementPopup");
-		GameObject gameObject = GameObject.Find("Canvas");
+		GameObject prefab = GSResources.Load<GameObject>("Prefabs/UI/Popups/AchievementPopup");
+		GameObject canvas = GameObject.Find("Canvas");
 		// Without a Canvas or an initialized player no popup appears, but the caller still
 		// advances skulls.
-		if (gameObject == null || !Singleton<GameContext>.Instance.Player.IsInitialized())
+		if (canvas == null || !Singleton<GameContext>.Instance.Player.IsInitialized())
 		{
 			return;
 		}
-		GameObject gameObject2 = Object.Instantiate(original, gameObject.transform, false);
-		gameObject2.transform.FindDeepChild("Title").GetComponent<Text>().text = name;
-		gameObject2.transform.FindDeepChild("Description").GetComponent<Text>().text = tiers[skulls].description;
-		gameObject2.transform.FindDeepChild("Icon").GetComponent<Image>().sprite = new Spritesheet(Spritesheet.Name.UI).GetSprite(icon);
-		gameObject2.transform.FindDeepChild("Chips").GetComponent<Text>().text = tiers[skulls].chips.ToString();
-		gameObject2.transform.FindDeepChild("XP").GetComponent<Text>().text = tiers[skulls].experience.ToString();
-		AchievementPopup popup = gameObject2.GetComponent<AchievementPopup>();
+		GameObject popupObject = Object.Instantiate(prefab, canvas.transform, false);
+		popupObject.transform.FindDeepChild("Title").GetComponent<Text>().text = name;
+		popupObject.transform.FindDeepChild("Description").GetComponent<Text>().text = tiers[skulls].description;
+		popupObject.transform.FindDeepChild("Icon").GetComponent<Image>().sprite = new Spritesheet(Spritesheet.Name.UI).GetSprite(icon);
+		popupObject.transform.FindDeepChild("Chips").GetComponent<Text>().text = tiers[skulls].chips.ToString();
+		popupObject.transform.FindDeepChild("XP").GetComponent<Text>().text = tiers[skulls].experience.ToString();
+		AchievementPopup popup = popupObject.GetComponent<AchievementPopup>();
 		popup.achievementId = GetAchievementId(skulls);
 		popup.chipsReward = tiers[skulls].chips;
 		popup.experienceReward = tiers[skulls].experience;
 		popup.tier = skulls;
 		// The new popup takes the sibling slot of a popup with a lower tier, so that earlier popup
 		// stays drawn above it.
-		AchievementPopup firstOrDefault = Object.FindObjectsOfType<AchievementPopup>().FirstOrDefault((AchievementPopup p) => p.tier < popup.tier);
-		if (firstOrDefault != null)
+		AchievementPopup lowerTierPopup = Object.FindObjectsOfType<AchievementPopup>().FirstOrDefault((AchievementPopup p) => p.tier < popup.tier);
+		if (lowerTierPopup != null)
 		{
-			popup.transform.SetSiblingIndex(firstOrDefault.transform.GetSiblingIndex());
+			popup.transform.SetSiblingIndex(lowerTierPopup.transform.GetSiblingIndex());
 		}
 		// Lights skulls 1 through skulls+1, counting the tier being shown.
 		for (int i = 0; i < skulls + 1; i++)
 		{
-			Image image = gameObject2.transform.FindDeepChild($"Skull{i + 1}").GetComponent<Image>();
+			Image image = popupObject.transform.FindDeepChild($"Skull{i + 1}").GetComponent<Image>();
 			image.color = Color.white;
 		}
 	}

@@ -23,9 +23,9 @@ public class AchievementProgressFactory : Singleton<AchievementProgressFactory>
 			case "CardUpgrades":
 			{
 				// For CardUpgrades the goal is an object with level and count.
-				int n2 = (int)goalJson.GetField("level").n;
-				int n3 = (int)goalJson.GetField("count").n;
-				result = new CardUpgradeProgress(n2, n3);
+				int level = (int)goalJson.GetField("level").n;
+				int count = (int)goalJson.GetField("count").n;
+				result = new CardUpgradeProgress(level, count);
 				break;
 			}
 			case "WinStreak":
@@ -72,10 +72,10 @@ public class AchievementProgressFactory : Singleton<AchievementProgressFactory>
 				break;
 			case "CardUpgrades":
 			{
-				int n2 = (int)goalJson.GetField("level").n;
-				int n3 = (int)goalJson.GetField("count").n;
+				int level = (int)goalJson.GetField("level").n;
+				int count = (int)goalJson.GetField("count").n;
 				// A count of exactly 1 uses the singular text, which takes only the level.
-				result = ((n3 != 1) ? "Upgrade {0} cards to level {1}".T("ACHIEVEMENT_UNDERBOSS_PLURAL_DESCRIPTION", n3, n2) : "Upgrade a card to level {0}".T("ACHIEVEMENT_UNDERBOSS_SINGULAR_DESCRIPTION", n2));
+				result = ((count != 1) ? "Upgrade {0} cards to level {1}".T("ACHIEVEMENT_UNDERBOSS_PLURAL_DESCRIPTION", count, level) : "Upgrade a card to level {0}".T("ACHIEVEMENT_UNDERBOSS_SINGULAR_DESCRIPTION", level));
 				break;
 			}
 			case "WinStreak":

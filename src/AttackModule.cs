@@ -353,14 +353,14 @@ public class AttackModule : MonoBehaviour
                     b.SetRadius(this.radius.ToFloat());
                 }
                 if (hitPrefab) {
-                    Vector3 targetTransform = target.transform.position;   
-                    StartCoroutine(CreateHitEffect(targetTransform, damage.delay.ToFloat()));
+                    Vector3 targetPosition = target.transform.position;   
+                    StartCoroutine(CreateHitEffect(targetPosition, damage.delay.ToFloat()));
                 }
             }
         }
     }
 
-    protected virtual IEnumerator CreateHitEffect(Vector3 targetTransform, float delaySecs) {
+    protected virtual IEnumerator CreateHitEffect(Vector3 targetPosition, float delaySecs) {
         if (!hitPrefab) {
             yield break;
         }
@@ -368,9 +368,9 @@ public class AttackModule : MonoBehaviour
         yield return new WaitForSeconds(delaySecs);
 
         GameObject obj = GameObject.Instantiate(hitPrefab);
-        Vector3 finalTargetPos = new Vector3(targetTransform.x + rotatedTargetOffset.x,
-                                                targetTransform.y + rotatedTargetOffset.y,
-                                                targetTransform.z);
+        Vector3 finalTargetPos = new Vector3(targetPosition.x + rotatedTargetOffset.x,
+                                                targetPosition.y + rotatedTargetOffset.y,
+                                                targetPosition.z);
         if (this.transform.position.y > finalTargetPos.y) {
             finalTargetPos.z += 0.5f;
         } else {

@@ -52,12 +52,12 @@ public class CardCollectionProgress : IAchievementProgress
 
 	public string GetProgressText()
 	{
-		int num = cards.Count;
-		if (num > targetCount)
+		int shownCount = cards.Count;
+		if (shownCount > targetCount)
 		{
-			num = targetCount;
+			shownCount = targetCount;
 		}
-		return string.Format("{0}/{1}", num, targetCount);
+		return string.Format("{0}/{1}", shownCount, targetCount);
 	}
 
 	public bool IsCompleted()
@@ -67,26 +67,26 @@ public class CardCollectionProgress : IAchievementProgress
 
 	public JSONObject Serialize()
 	{
-		JSONObject jSONObject = new JSONObject(JSONObject.Type.OBJECT);
-		JSONObject jSONObject2 = new JSONObject(JSONObject.Type.ARRAY);
+		JSONObject json = new JSONObject(JSONObject.Type.OBJECT);
+		JSONObject cardsJson = new JSONObject(JSONObject.Type.ARRAY);
 		for (int i = 0; i < cards.Count; i++)
 		{
-			jSONObject2.list.Add(JSONObject.CreateStringObject(cards[i]));
+			cardsJson.list.Add(JSONObject.CreateStringObject(cards[i]));
 		}
-		jSONObject.AddField("cards", jSONObject2);
-		return jSONObject;
+		json.AddField("cards", cardsJson);
+		return json;
 	}
 
 	public void Deserialize(JSONObject json)
 	{
 		// Loading replaces the seeded list. A missing or non-array "cards" field leaves it empty.
 		cards.Clear();
-		JSONObject jSONObject = json["cards"];
-		if (jSONObject != null && jSONObject.IsArray)
+		JSONObject cardsJson = json["cards"];
+		if (cardsJson != null && cardsJson.IsArray)
 		{
-			for (int i = 0; i < jSONObject.list.Count; i++)
+			for (int i = 0; i < cardsJson.list.Count; i++)
 			{
-				cards.Add(jSONObject.list[i].str);
+				cards.Add(cardsJson.list[i].str);
 			}
 		}
 	}

@@ -75,7 +75,7 @@ public class CardStatsHandler: MonoBehaviour {
             Building building = card.GetPrefab().GetComponent<Building>();
             AddBuildingStats(building);
             AddEnergyModuleStats(building);
-            AddAtttackStats(building.GetAttackModule());
+            AddAttackStats(building.GetAttackModule());
             AddSummonStats(building.GetSummonModule());
             AddSpeedModuleStats(building.GetSpeedModule());
             AddDeployStats(card.data);
@@ -83,7 +83,7 @@ public class CardStatsHandler: MonoBehaviour {
         else if (card.type == CardType.Unit) {
             Unit unit = card.GetPrefab().GetComponent<Unit>();
             AddUnitStats(unit);
-            AddAtttackStats(unit.GetAttackModule());
+            AddAttackStats(unit.GetAttackModule());
             AddChargeAttackStats(unit.GetChargeAttackModule());
             AddOnDeathStats(unit.GetOnDeathEffect());
             AddSummonStats(unit.GetSummonModule());
@@ -127,7 +127,7 @@ public class CardStatsHandler: MonoBehaviour {
         }
     }
 
-    private void AddAtttackStats(AttackModule module) {
+    private void AddAttackStats(AttackModule module) {
         if (!module) {
  		return;
         }
@@ -158,8 +158,8 @@ public class CardStatsHandler: MonoBehaviour {
             AddStat(stat, StringExtension.T("{0} killer's HP", "UNIT_STATS_RETALIATE_VALUE", (((onDeath as RetaliateOnDeath).healthMultiplier.ToFormattedDouble()) * 100).ToString() + "%"));
         }
         else if (onDeath is SpawnBombOnDeath) {
-            SpawnBombOnDeath strDeath = onDeath as SpawnBombOnDeath;
-            AddStat(stat, FixedMath.GetString(Boost(strDeath.dmg), 2), FixedMath.GetString(GetUpgradeValue(strDeath.dmg), 2));
+            SpawnBombOnDeath bombOnDeath = onDeath as SpawnBombOnDeath;
+            AddStat(stat, FixedMath.GetString(Boost(bombOnDeath.dmg), 2), FixedMath.GetString(GetUpgradeValue(bombOnDeath.dmg), 2));
         }
     }
 

@@ -37,19 +37,19 @@ public class CountProgress : IAchievementProgress
 	public string GetProgressText()
 	{
 		// The text caps at the target: 12 counted against 10 shows "10/10".
-		int num = count;
+		int shownCount = count;
 		if (count > target)
 		{
-			num = target;
+			shownCount = target;
 		}
-		return string.Format("{0}/{1}", num, target);
+		return string.Format("{0}/{1}", shownCount, target);
 	}
 
 	public JSONObject Serialize()
 	{
-		JSONObject jSONObject = new JSONObject(JSONObject.Type.OBJECT);
-		jSONObject.AddField("count", count);
-		return jSONObject;
+		JSONObject json = new JSONObject(JSONObject.Type.OBJECT);
+		json.AddField("count", count);
+		return json;
 	}
 
 	public void Deserialize(JSONObject json)

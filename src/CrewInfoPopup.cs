@@ -148,13 +148,13 @@ public class CrewInfoPopup : CardStatsHandler
         int nextLevel = card.level + 1;
         count.text = CardDisplayUtil.GetCardCountString(rarity, card.count, nextLevel);
         string cashCountString = CardDisplayUtil.GetCashCountString(rarity, nextLevel);
-        bool cash;
+        bool enoughCash;
         if (UpgradeUtils.UpgradeTables[rarity].ContainsKey(nextLevel))
         {
-            cash = Singleton<GameContext>.Instance.Player.HaveCash(UpgradeUtils.UpgradeTables[rarity][nextLevel].reqCash);
-            cashCost.color = ((!cash) ? notEnoughTextColor : Color.white);
-            cashCostOutline.effectColor = ((!cash) ? notEnoughOutlineColor : enoughOutlineColor);
-            cashCostShadow.effectColor = ((!cash) ? notEnoughOutlineColor : enoughOutlineColor);
+            enoughCash = Singleton<GameContext>.Instance.Player.HaveCash(UpgradeUtils.UpgradeTables[rarity][nextLevel].reqCash);
+            cashCost.color = ((!enoughCash) ? notEnoughTextColor : Color.white);
+            cashCostOutline.effectColor = ((!enoughCash) ? notEnoughOutlineColor : enoughOutlineColor);
+            cashCostShadow.effectColor = ((!enoughCash) ? notEnoughOutlineColor : enoughOutlineColor);
         }
         cashCost.text = cashCountString;
         xpReward.text = CardDisplayUtil.GetXPCount(rarity, nextLevel);
@@ -181,18 +181,18 @@ public class CrewInfoPopup : CardStatsHandler
 
     private void UpdateButtons()
     {
-        bool deck = showButtons;
+        bool showHire = showButtons;
         Player player = Singleton<GameContext>.Instance.Player;
         for (int i = 0; i < player.decks.GetLength(1); i++)
         {
             if (player.decks[player.activeDeck, i] == card.id)
             {
-                deck = false;
+                showHire = false;
                 break;
             }
         }
         upgradeBtn.GetComponent<Button>().interactable = card.CanUpgrade(false);
-        hireBtn.SetActive(deck);
+        hireBtn.SetActive(showHire);
     }
 
     public void OnHire()

@@ -306,12 +306,12 @@ public static class SafeUtils {
 
 			foreach (string k in table[key]["cities"].keys) {
 				int city = int.Parse(k);
-				CityDrops cities = new CityDrops();
-				drops[city] = cities;
+				CityDrops cityDrops = new CityDrops();
+				drops[city] = cityDrops;
 				foreach (JSONObject cont in table[key]["cities"][k].list) {
 					SafeContentList contents = new SafeContentList();
 					cont.GetField(ref contents.chance, "chance");
-					cities.content.Add(contents);
+					cityDrops.content.Add(contents);
 					foreach (JSONObject list in cont["list"].list) {
 						int n = (int)list[0].n;
 						Rarity r = (Rarity)Enum.Parse(typeof(Rarity), list[1].str);
@@ -320,9 +320,9 @@ public static class SafeUtils {
 						contents.list.Add(new SafeContent(n, r, c));
 					}
 				}
-				for (int i = cities.content.Count - 1; i >= 0; --i) {
-					if (i + 1 < cities.content.Count) {
-						cities.content[i].chance += cities.content[i + 1].chance;
+				for (int i = cityDrops.content.Count - 1; i >= 0; --i) {
+					if (i + 1 < cityDrops.content.Count) {
+						cityDrops.content[i].chance += cityDrops.content[i + 1].chance;
 					}
 				}
 			}

@@ -282,16 +282,16 @@ public class Slots3Reels : MonoBehaviour
 
     void SetupRarityValues()
     {
-        this.rarityValues.Clear();
+        rarityValues.Clear();
 
         string config = System.Text.RegularExpressions.Regex.Unescape(GameContext.Instance.Config.GetCustom("slots_3reel_card_cash"));
         JSONObject rarityValuesJSONObject = new JSONObject(config);
 
         string[] rarityStrings = { "common", "rare", "epic", "legendary", "unique" };
-        Rarity[] rarityValues = { Rarity.Common, Rarity.Rare, Rarity.Epic, Rarity.Legendary, Rarity.Unique };
+        Rarity[] rarities = { Rarity.Common, Rarity.Rare, Rarity.Epic, Rarity.Legendary, Rarity.Unique };
         for (int i = 0; i < rarityStrings.Length; i++)
         {
-            this.rarityValues.Add(rarityValues[i], (int)rarityValuesJSONObject.GetField(rarityStrings[i]).n);
+            this.rarityValues.Add(rarities[i], (int)rarityValuesJSONObject.GetField(rarityStrings[i]).n);
         }
     }
 

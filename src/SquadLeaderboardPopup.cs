@@ -122,7 +122,7 @@ public class SquadLeaderboardPopup : SmartContentAdapter
     }
     #endregion
 
-    #region Easleaderboards
+    #region Leaderboards
     public void OnLeaderboard(JSONObject data)
     {
         var f = "total";

@@ -45,10 +45,10 @@ public class StreakProgress : IAchievementProgress
 
     public JSONObject Serialize()
     {
-        JSONObject jSONObject = new JSONObject(JSONObject.Type.OBJECT);
-        jSONObject.AddField("streak", streak);
-        jSONObject.AddField("count", best);
-        return jSONObject;
+        JSONObject json = new JSONObject(JSONObject.Type.OBJECT);
+        json.AddField("streak", streak);
+        json.AddField("count", best);
+        return json;
     }
 
     public void Deserialize(JSONObject json)

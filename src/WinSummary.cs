@@ -156,8 +156,8 @@ public class WinSummary : MonoBehaviour
 				anim.hasGodfatherBonus = false;
 				tax.hasGodfather = false;
 
-				GodfatherUtil GodfatherUtil = Singleton<GameContext>.Instance.Player.gf;
-				string godfatherId =  GodfatherUtil.GetGodfatherId();
+				GodfatherUtil godfatherUtil = Singleton<GameContext>.Instance.Player.gf;
+				string godfatherId =  godfatherUtil.GetGodfatherId();
 
 				if( godfatherId != null && godfatherId.Length > 0 && Singleton<GameContext>.Instance.Network.playerStates.ContainsKey(godfatherId) )
 				{
@@ -167,8 +167,8 @@ public class WinSummary : MonoBehaviour
 					{
 						anim.hasGodfatherBonus = true;
 						int godfatherRep       = (int)godfatherState["reputation"].n;
-						anim.godfatherBonus    = GodfatherUtil.GetCashMultiplierFromRep(godfatherRep);
-						anim.godfatherBonusStr = GodfatherUtil.GetCashMultiplierPercentFromRep(godfatherRep);
+						anim.godfatherBonus    = godfatherUtil.GetCashMultiplierFromRep(godfatherRep);
+						anim.godfatherBonusStr = godfatherUtil.GetCashMultiplierPercentFromRep(godfatherRep);
 						tax.hasGodfather = true;
 						tax.amountText   = CashItemGO.transform.Find ("Amount").GetComponent<Text>();
 					}
