@@ -57,8 +57,7 @@ public class Card
         return upgrade == null ? 0 : upgrade.reqCards;
     }
 
-    // True when a higher level exists (every caller reads it so).
-    public bool IsMaxLevel()
+    public bool HasNextLevel()
     {
         return GetUpgrade(level + 1) != null;
     }

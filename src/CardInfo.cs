@@ -77,7 +77,7 @@ public class CardInfo : BasicCardInfo {
                 slider.value = (float)count / upgradeCount;
             }
             upgradeAvailable = slider.value >= 1f;
-            upgradeAvailable = upgradeAvailable && card.IsMaxLevel();
+            upgradeAvailable = upgradeAvailable && card.HasNextLevel();
         }
         SetUpgradeVisuals();
         var fillArea = transform.FindDeepChild("XpSlider/Fill Area");

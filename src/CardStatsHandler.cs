@@ -230,7 +230,7 @@ public class CardStatsHandler: MonoBehaviour {
         GameObject statNode = Instantiate(statPrefab);
         statNode.transform.SetParent(stats.transform, false);
         statNode.transform.Find("NameText").GetComponent<Text>().text = name;
-        if (upgradedValue != string.Empty && card.IsMaxLevel()) {
+        if (upgradedValue != string.Empty && card.HasNextLevel()) {
             statNode.transform.Find("ValueText").GetComponent<Text>().text = value + "  <color=green>" + (additive ? "+" : "-") + upgradedValue + "</color>";
         }
         else {

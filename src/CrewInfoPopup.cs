@@ -128,7 +128,7 @@ public class CrewInfoPopup : CardStatsHandler
         UpdateCost();
         UpdateStats(-1);
         UpdateButtons();
-        if (!card.IsMaxLevel())
+        if (!card.HasNextLevel())
         {
             fillArea.SetActive(true);
             upgradeBtn.SetActive(false);
@@ -166,7 +166,7 @@ public class CrewInfoPopup : CardStatsHandler
         {
             xpSlider.value = 1f;
         }
-        bool upgrade = xpSlider.value >= 1f && card.IsMaxLevel();
+        bool upgrade = xpSlider.value >= 1f && card.HasNextLevel();
         if (upgradeIcon)
         {
             upgradeIcon.gameObject.SetActive(upgrade);

@@ -23,7 +23,7 @@ public class StateTests
         Assert.Equal(5, card.GetUpgrade(2).reqCash);
         card.level = 10;
         Assert.Equal(0, card.GetUpgCount());
-        Assert.False(card.IsMaxLevel());
+        Assert.False(card.HasNextLevel());
 
         JSONObject rows = GameContext.Instance.Config.GetCardUpgradeConfig();
         rows.Add(new JSONObject("{\"type\":\"common\",\"level\":\"2\",\"xp\":\"7\",\"cash\":\"9\",\"cards\":\"3\"}"));
@@ -164,7 +164,7 @@ public class StateTests
         card.count = 5;
         player.cash = 60;
         int xp = player.xp;
-        Assert.True(card.IsMaxLevel());
+        Assert.True(card.HasNextLevel());
         Assert.True(card.CanUpgrade(true));
         card.Upgrade();
         Assert.Equal(2, card.level);
