@@ -154,7 +154,7 @@ public class Crate : SimObject
         this.spawnTimer = spawnInterval;
         skeletonAnimation.state.SetAnimation(0, "appear", false);
         skeletonAnimation.state.AddAnimation(0, "idle", true, 0f);
-        base.transform.position = position.ToVector3();
+        transform.position = position.ToVector3();
 
         AudioManager.Instance.PlaySound(AudioManager.SoundClip.CrateDrop);
     }
@@ -197,7 +197,7 @@ public class Crate : SimObject
         pickupInfo.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = text;
 
         pickupInfo.transform.SetParent(GameObject.Find("InfoCanvas").transform, false);
-        pickupInfo.transform.position = base.transform.position;
+        pickupInfo.transform.position = transform.position;
 
         float positionY = pickupInfo.transform.localPosition.y;
 
